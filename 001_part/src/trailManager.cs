@@ -4,6 +4,16 @@ using UnityEngine;
 [System.Serializable]
 public partial class trailManager : MonoBehaviour
 {
+    public ParticleSystem sparks;
+    public Transform grabbed;
+    public float grabDistance;
+    public Hashtable objtrl;
+    public int pcount;
+    public int maxtouches;
+    public int pmaxtouches;
+    public bool milktouch;
+    public float lasttime;
+
     public trailManager() => grabDistance = 10f;
 
     // Use this for initialization

@@ -1,0 +1,6 @@
+public enum SwypeSpeed
+{
+    Slow,
+    Normal,
+    Fast
+}
