@@ -51,7 +51,7 @@ public class AdsManager : MonoBehaviour
             rewardedVideoAlwaysSuccessInSimulator = false;
 
             // Outside the editor, if the stored play count is at most half the threshold, the
-            // count is reset to 0. The locally increased value is not used.
+            // count is raised by a quarter of the threshold (at least 1).
             int numberOfPlaysBeforeInterstitial = PlayerPrefs.GetInt("numberOfPlayToShowInterstitial",0);
 
             if(numberOfPlaysBeforeInterstitial <= numberOfPlayToShowInterstitial/2)
@@ -59,7 +59,7 @@ public class AdsManager : MonoBehaviour
 
                 int value = numberOfPlayToShowInterstitial/4;
                 numberOfPlaysBeforeInterstitial += value >= 1 ? value : 1;
-                PlayerPrefs.SetInt("numberOfPlayToShowInterstitial", 0);
+                PlayerPrefs.SetInt("numberOfPlayToShowInterstitial", numberOfPlaysBeforeInterstitial);
             }
         }
         DontDestroyOnLoad(this.gameObject);
@@ -171,7 +171,6 @@ public class AdsManager : MonoBehaviour
         {
             Debug.Log(Heyzap.HZInterstitialAd.IsAvailable());
 
-            // This listener is created but never registered with the SDK.
             HZInterstitialAd.AdDisplayListener listener = delegate (string adState, string adTag)
             {
                 if (adState.Equals("click"))
@@ -182,7 +181,7 @@ public class AdsManager : MonoBehaviour
                     Analytics.CustomEvent(kind, data);
                 }
             };
-
+            HZInterstitialAd.SetDisplayListener(listener);
 
             Heyzap.HZInterstitialAd.Show();
             PlayerPrefs.SetInt("numberOfPlayToShowInterstitial", 0);

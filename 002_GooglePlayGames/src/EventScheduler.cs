@@ -60,6 +60,7 @@ public class EventScheduler : MonoHelper
     {
         // Assigned in Start, which runs after OnEnable, so OnGameStart reads this static.
         scheduler = GetComponent<EventScheduler>();
+        SetupEvents();
     }
 
     void OnEnable()
@@ -170,6 +171,7 @@ public class EventScheduler : MonoHelper
             {
                 // Event
                 periodicEvents[_currentPeriodicTimed].callbacks.Invoke();
+                cycleTime = 0;
                 // Get a new event
                 if (periodicTimeIndex < periodicTimedEvents.Count - 1)
                 {

@@ -25,12 +25,14 @@ public class SoundManager : MonoBehaviour {
     public void MuteAudio()
     {
         PlayerPrefs.SetInt("mute", 1);
+        muted.TransitionTo(transitionsTime);
 
     }
 
     public void UnmuteAudio()
     {
         PlayerPrefs.SetInt("mute", 0);
+        unmuted.TransitionTo(transitionsTime);
 
     }
 
