@@ -64,7 +64,8 @@ public static class Program
                     { "right", new Vector2(200f, 0f) }, { "left", new Vector2(-200f, 0f) },
                     { "up", new Vector2(0f, 200f) }, { "down", new Vector2(0f, -200f) }
                 };
-                Scene.Swipe(deltas[words[1]]);
+                if (!deltas.TryGetValue(words[1], out Vector2 delta)) throw new FormatException();
+                Scene.Swipe(delta);
                 break;
             case "wait":
                 Scene.Wait(Number(words[1]));

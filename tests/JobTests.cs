@@ -88,7 +88,13 @@ public class JobTests : GameTest
         Play.Miss();
         Assert.True(game.GameOver);
 
+        Scene.Wait(2f);
+        LevelThemeManager themes = Play.Find<LevelThemeManager>();
+        themes.Testing = true;
+        themes.LevelThemeIndex = 1 - themes.LevelThemeIndex;
         Play.Start();
+        Assert.Equal(1, PlayerPrefs.GetInt("numberOfPlayToShowInterstitial"));
+        AssertTheme(themes, themes.LevelThemeIndex);
         Assert.Single(Object.FindObjectsOfType<Enemy>());
         Assert.Equal(0, GameController.TotalScore);
         Assert.True(game.playing);
@@ -154,6 +160,7 @@ public class JobTests : GameTest
         RewardManager reward = Play.Find<RewardManager>();
         Play.RunUntil(() => reward.CanOpenChest);
         Assert.Equal("New Reward!", reward._Text.text);
+        Assert.NotEqual("", PlayerPrefs.GetString("CacheDate"));
         OpenChest chest = Play.Find<OpenChest>();
         PlayerPrefs.SetInt("Keys", 2);
         chest.UpdateChest();

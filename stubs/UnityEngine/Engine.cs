@@ -14,8 +14,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public float sqrMagnitude => x * x + y * y;
-        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
         public override string ToString() => string.Format("({0:F1}, {1:F1})", x, y);
     }
 
@@ -133,8 +131,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -319,7 +315,6 @@ namespace UnityEngine
 
         public string url { get; }
         public string error { get; private set; }
-        public string text { get; private set; } = "";
         /// <summary>Case-insensitive keys; empty when the request failed.</summary>
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public bool isDone => done;
@@ -337,7 +332,6 @@ namespace UnityEngine
                 using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) })
                 using (HttpResponseMessage response = await client.GetAsync(url))
                 {
-                    text = await response.Content.ReadAsStringAsync();
                     foreach (var header in response.Headers.Concat(response.Content.Headers))
                         responseHeaders[header.Key] = string.Join(", ", header.Value);
                     if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;

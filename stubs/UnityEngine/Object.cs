@@ -27,24 +27,17 @@ namespace UnityEngine
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => name + " (" + GetType().Name + ")";
 
-        public static T Instantiate<T>(T original) where T : Object => Clone(original, null, Quaternion.identity);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => Clone(original, position, rotation);
-
         /// <summary>A live copy of the object's GameObject with its components' serialized fields and
-        /// its children; references inside the copied hierarchy point at the copy.</summary>
-        static T Clone<T>(T original, Vector3? position, Quaternion rotation) where T : Object
+        /// its children, at the position and rotation; references inside the copied hierarchy point
+        /// at the copy.</summary>
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             GameObject source = original is Component c ? c.gameObject : original as GameObject;
-            if (source == null) return (T)original.MemberwiseClone();
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject copy = GameObject.Copy(source, null, map);
             copy.name = source.name + "(Clone)";
-            if (position != null)
-            {
-                copy.transform.position = position.Value;
-                copy.transform.rotation = rotation;
-            }
+            copy.transform.position = position;
+            copy.transform.rotation = rotation;
             foreach (var pair in map)
                 if (pair.Key is Component from && !(from is Transform))
                     CopyFields(from, (Component)pair.Value, map);
@@ -95,9 +88,6 @@ namespace UnityEngine
         bool _activeSelf = true;
 
         public Transform transform { get; }
-        public GameObject gameObject => this;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -196,7 +186,6 @@ namespace UnityEngine
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
 
         public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
