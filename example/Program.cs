@@ -59,13 +59,8 @@ public static class Program
                 EventManager.TriggerGameStart();
                 break;
             case "swipe":
-                var deltas = new Dictionary<string, Vector2>
-                {
-                    { "right", new Vector2(200f, 0f) }, { "left", new Vector2(-200f, 0f) },
-                    { "up", new Vector2(0f, 200f) }, { "down", new Vector2(0f, -200f) }
-                };
-                if (!deltas.TryGetValue(words[1], out Vector2 delta)) throw new FormatException();
-                Scene.Swipe(delta);
+                if (!Scene.Swipes.ContainsKey(words[1])) throw new FormatException();
+                Scene.Swipe(words[1]);
                 break;
             case "wait":
                 Scene.Wait(Number(words[1]));

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
@@ -43,10 +45,17 @@ public static class Scene
             if (enemy.GetComponent<Animator>().GetBool("Death")) enemy.SendMessage("SelfDestroy");
     }
 
-    /// <summary>A touch that swipes by delta for one frame, then the finger lifts.</summary>
-    public static void Swipe(Vector2 delta)
+    /// <summary>The touch's delta of each swipe, by direction in any case.</summary>
+    public static readonly Dictionary<string, Vector2> Swipes = new Dictionary<string, Vector2>(StringComparer.OrdinalIgnoreCase)
     {
-        Host.SetTouches(new Touch { phase = TouchPhase.Began, deltaPosition = delta });
+        { "Right", new Vector2(200f, 0f) }, { "Left", new Vector2(-200f, 0f) },
+        { "Up", new Vector2(0f, 200f) }, { "Down", new Vector2(0f, -200f) }
+    };
+
+    /// <summary>A touch that swipes in the direction for one frame, then the finger lifts.</summary>
+    public static void Swipe(string direction)
+    {
+        Host.SetTouches(new Touch { phase = TouchPhase.Began, deltaPosition = Swipes[direction] });
         Frame();
         Host.SetTouches();
     }

@@ -29,10 +29,6 @@ public abstract class GameTest : IDisposable
 public static class Play
 {
     static Dictionary<FieldInfo, object> pristine;
-    static readonly Dictionary<string, Vector2> swipes = new Dictionary<string, Vector2>
-    {
-        { "Right", new Vector2(200f, 0f) }, { "Up", new Vector2(0f, 200f) }, { "Down", new Vector2(0f, -200f) }
-    };
 
     public static void Fresh(params (string key, object value)[] prefs) => Fresh(false, prefs);
 
@@ -74,12 +70,12 @@ public static class Play
 
     public static void Swipe(string direction)
     {
-        Scene.Swipe(swipes[direction]);
+        Scene.Swipe(direction);
         Scene.Wait(0.4f);
     }
 
     public static void Kill() => Swipe(Enemy.debilidad);
-    public static void Miss() => Swipe(swipes.Keys.First(d => d != Enemy.debilidad));
+    public static void Miss() => Swipe(new[] { "Right", "Up", "Down" }.First(d => d != Enemy.debilidad));
 
     /// <summary>Only the named loot item drops, at every speed; null: none.</summary>
     public static void OnlyLoot(string name)
