@@ -66,7 +66,7 @@ public static class Program
                 Scene.Wait(Number(words[1]));
                 return;
             case "continue":
-                AdsManager.instance.ShowRewardedVideoGameOver(success => { if (success) game.RecoverLife(); });
+                Find<UIManager>().ContinueWithVideo();
                 break;
             case "reward":
                 if (AdsManager.instance.WatchADButton.activeSelf) AdsManager.instance.ShowReward();

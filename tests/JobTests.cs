@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using GooglePlayGames.Native;
 using Heyzap;
@@ -82,7 +83,7 @@ public class JobTests : GameTest
         Play.Kill();
         Play.Miss();
         GameController game = Play.Game;
-        AdsManager.instance.ShowRewardedVideoGameOver(success => { if (success) game.RecoverLife(); });
+        Play.Find<UIManager>().ContinueWithVideo();
         Assert.True(game.playing);
         Assert.Equal(100f, Play.Player.stamina);
         Play.Miss();
@@ -252,7 +253,9 @@ public class JobTests : GameTest
         Assert.Equal(3, PlayerPrefs.GetInt("Skin_coins_2"));
         Assert.False(purchaser.BuyButtons[1].activeSelf);
         Assert.True(Play.Find<SkinManager>().SkinButtons[2].interactable);
-        Assert.DoesNotContain(Play.Find<SpinMachine>()._RewardItems.Skip(5), r => r.characterIndex == 2);
+        List<SpinMachine.RewardItem> pool = Play.Find<SpinMachine>()._RewardItems;
+        Assert.DoesNotContain(pool, r => r.characterIndex == 2);
+        Assert.Equal(pool.Count, pool.Distinct().Count());
     }
 
     [Fact]
@@ -295,6 +298,7 @@ public class JobTests : GameTest
     public void EveryFifthKillDropsAKeyPartWhileARewardIsPending()
     {
         Play.Fresh(("tuto", 0));
+        Play.RunUntil(() => Play.Find<RewardManager>().CanOpenChest);
         Play.OnlyLoot(null);
         Play.Start();
         for (int i = 0; i < 4; i++) Play.Kill();

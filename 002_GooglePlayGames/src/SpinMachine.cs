@@ -55,6 +55,7 @@ public class SpinMachine : MonoBehaviour {
 	/// added.
 	/// </summary>
 	public void UpdateRewardList(){
+		_RewardItems.Clear();
 		for (int i = 0; i < Rewards.Length; i++) {
 			if(Rewards[i].characterIndex > -1){
 				Debug.Log("reward: " + i+" Rname: "+ Rewards[i].name + " medals:"+ PlayerPrefs.GetInt("Skin_coins_" + Rewards[i].characterIndex  ,0));

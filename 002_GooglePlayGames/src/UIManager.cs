@@ -36,6 +36,15 @@ public class UIManager : MonoHelper
         GameOverPanel.SetActive(false);
     }
 
+    /// <summary>
+    /// The continue button after a game over: a rewarded video, and the life back only when it
+    /// was watched.
+    /// </summary>
+    public void ContinueWithVideo()
+    {
+        AdsManager.instance.ShowRewardedVideoGameOver(success => { if (success) gameController.RecoverLife(); });
+    }
+
     public void OpenSkins()
     {
         SkinsPanel.SetActive(true);
