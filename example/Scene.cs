@@ -13,7 +13,7 @@ using UnityEngine.UI;
 public static class Scene
 {
     public const float FrameSeconds = 1f / 30f;
-    static readonly string[] Directions = { "Right", "Up", "Down" };
+    public static readonly string[] Directions = { "Right", "Up", "Down" };
 
     /// <summary>Registers the scene as build index 0 (so that ResetScene loads it again), loads it and
     /// runs its first half second.</summary>

@@ -75,7 +75,7 @@ public static class Play
     }
 
     public static void Kill() => Swipe(Enemy.debilidad);
-    public static void Miss() => Swipe(new[] { "Right", "Up", "Down" }.First(d => d != Enemy.debilidad));
+    public static void Miss() => Swipe(Scene.Directions.First(d => d != Enemy.debilidad));
 
     /// <summary>Only the named loot item drops, at every speed; null: none.</summary>
     public static void OnlyLoot(string name)
