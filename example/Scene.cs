@@ -52,10 +52,13 @@ public static class Scene
         { "Up", new Vector2(0f, 200f) }, { "Down", new Vector2(0f, -200f) }
     };
 
-    /// <summary>A touch that swipes in the direction for one frame, then the finger lifts.</summary>
+    /// <summary>A finger that touches down (no delta yet, as on a device), moves in the direction the
+    /// next frame, then lifts.</summary>
     public static void Swipe(string direction)
     {
-        Host.SetTouches(new Touch { phase = TouchPhase.Began, deltaPosition = Swipes[direction] });
+        Host.SetTouches(new Touch { phase = TouchPhase.Began });
+        Frame();
+        Host.SetTouches(new Touch { phase = TouchPhase.Moved, deltaPosition = Swipes[direction] });
         Frame();
         Host.SetTouches();
     }

@@ -272,6 +272,11 @@ public class JobTests : GameTest
         AdsManager ads = AdsManager.instance;
         Assert.True(ads.WatchADButton.activeSelf);
         Assert.Equal("15x2", ads.MultiplierText.text);
+        HZIncentivizedAd.NextSkipped = true;
+        ads.ShowReward();
+        Assert.Equal(50 + 15, Bank.bank.coins);
+        Assert.True(ads.WatchADButton.activeSelf);
+        HZIncentivizedAd.Fetch();
         ads.ShowReward();
         Assert.Equal(50 + 15 + 30, Bank.bank.coins);
         Assert.False(ads.WatchADButton.activeSelf);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Heyzap;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
@@ -23,6 +24,9 @@ public class RuleTests : GameTest
         Play.Player.stamina = 20f;
         Assert.InRange(Count(SwypeSpeed.Fast, "Stamina"), 700, 880);
         Assert.InRange(Count(SwypeSpeed.Slow, "Stamina"), 60, 150);
+        // When emergency help gives nothing, the normal roll is not widened by its chances.
+        Play.OnlyLoot("Coins");
+        Assert.Equal(2000, Count(SwypeSpeed.Fast, "Coins"));
     }
 
     [Fact]
@@ -116,6 +120,30 @@ public class RuleTests : GameTest
         Play.Start();
         for (int i = 0; i < 7; i++) Play.Kill();
         Assert.Equal(new[] { "once@2", "every3@3", "every3@6" }, log);
+
+        // Unique events alone, two of them on one score: each fires.
+        log.Clear();
+        System.Func<float> hits = () => Play.Game.hitCount;
+        scheduler.uniqueEvents = new[] { Event("a", EventScheduler.EventType.Score, 1, log, hits), Event("b", EventScheduler.EventType.Score, 3, log, hits), Event("c", EventScheduler.EventType.Score, 3, log, hits) };
+        scheduler.periodicEvents = new EventScheduler.ScheduledEvent[0];
+        scheduler.SetupEvents();
+        Play.Miss();
+        Play.Start();
+        for (int i = 0; i < 3; i++) Play.Kill();
+        Assert.Equal(new[] { "a@1", "b@3", "c@3" }, log);
+
+        // One periodic event a kill, however many games have started.
+        log.Clear();
+        scheduler.uniqueEvents = new EventScheduler.ScheduledEvent[0];
+        scheduler.periodicEvents = new[] { Event("p", EventScheduler.EventType.Score, 2, log, hits), Event("q", EventScheduler.EventType.Score, 2, log, hits) };
+        scheduler.SetupEvents();
+        for (int game = 0; game < 2; game++)
+        {
+            Play.Miss();
+            Play.Start();
+        }
+        for (int i = 0; i < 4; i++) Play.Kill();
+        Assert.Equal(new[] { "p@2", "q@3", "p@4" }, log);
     }
 
     [Fact]
@@ -154,16 +182,17 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void AFailedDateRequestLeavesTheRewardShut()
+    public void AFailedDateRequestShowsNoInternetAndLeavesTheRewardShut()
     {
         WebServer.Drop = true;
         Play.Fresh(("FirstFree", 0));
-        Play.RunUntil(() => Host.Errors.Count > 0);
-        Assert.Contains("KeyNotFoundException", Host.Errors.Single());
         RewardManager reward = Play.Find<RewardManager>();
+        Play.RunUntil(() => reward.NoInternetLabel.activeSelf);
         Assert.Equal("--:--", reward._Text.text);
         Assert.False(reward.rewardButton.interactable);
-        Host.Errors.Clear();
+        WebServer.Drop = false;
+        reward.ManageStatus();
+        Play.RunUntil(() => !reward.NoInternetLabel.activeSelf);
     }
 
     [Fact]
@@ -183,9 +212,13 @@ public class RuleTests : GameTest
         Assert.Single(Analytics.Events, e => e.Value != null && Equals(e.Value["View"], "Interstial - fail"));
         ads.ShowAdsGameOver();
         Assert.Equal(0, PlayerPrefs.GetInt("numberOfPlayToShowInterstitial"));
+        HZInterstitialAd.Fetch();
         Host.Step(121f);
         ads.ShowAdsGameOver();
-        Assert.Equal(ads.numberOfPlayToShowInterstitial, PlayerPrefs.GetInt("numberOfPlayToShowInterstitial"));
+        Assert.Equal(4, Play.Count("Ad Presentation - Interestial"));
+        ads.ShowAdsGameOver();
+        Assert.Equal(4, Play.Count("Ad Presentation - Interestial"));
+        Assert.Equal(1, PlayerPrefs.GetInt("numberOfPlayToShowInterstitial"));
     }
 
     [Fact]

@@ -154,8 +154,8 @@ public class AdsManager : MonoBehaviour
         }
         else
         {
-            // After a time-based ad, the stored count is set straight to the threshold.
-            PlayerPrefs.SetInt("numberOfPlayToShowInterstitial", numberOfPlayToShowInterstitial);
+            // After a time-based ad, the play count starts over.
+            PlayerPrefs.SetInt("numberOfPlayToShowInterstitial", 0);
         }
     }
 
@@ -335,6 +335,7 @@ public class AdsManager : MonoBehaviour
             ShowRewardedVideoGameOverHeyzap((bool success) =>
             {
                 Debug.Log("Video Reward - finished");
+                if (!success) return;
                 Bank.bank.CreditCoin(GameController.instance.CurrentCoins * 2);
                 Bank.bank.SaveState();
                 FindObjectOfType<OpenChest>().SendMessage("PlayParticlesBG", SendMessageOptions.DontRequireReceiver);

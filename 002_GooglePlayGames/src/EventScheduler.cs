@@ -80,21 +80,22 @@ public class EventScheduler : MonoHelper
         // score.
         cycleCount.Clear();
         scheduler.TrackTimer();
-        // Subscribed here instead of in OnEnable, and removed when no periodic score events
-        // remain, so each game re-adds it. If a game starts again before that removal, the handler
-        // runs twice per defeat.
+        // Subscribed here instead of in OnEnable, and removed when no score events remain, so each
+        // game re-adds it; the removal first keeps it to one handler when a game starts again.
+        EventManager.OnEnemyDefeaten -= OnEnemyDefeaten;
         EventManager.OnEnemyDefeaten += OnEnemyDefeaten;
     }
 
     void OnEnemyDefeaten(EnemyType enemy)
     {
         // Dirty? maybe... But this is for a MVP.
-        if (uniqueScoreEvents.Count > 0 && _currentUniqueScored >= 0 && gameController.hitCount == uniqueEvents[_currentUniqueScored].score)
+        while (uniqueScoreEvents.Count > 0 && _currentUniqueScored >= 0 && gameController.hitCount == uniqueEvents[_currentUniqueScored].score)
         {
             // Event
             uniqueEvents[_currentUniqueScored].callbacks.Invoke();
             // The list is kept sorted by score, so the head is always the next unique score to
-            // reach. Once it is empty, the Count check at the top stops further unique calls.
+            // reach, and events that share a score fire on the same defeat. Once it is empty, the
+            // Count check at the top stops further unique calls.
             uniqueScoreEvents.RemoveAt(0);
             if (uniqueScoreEvents.Count > 0)
             {
@@ -130,7 +131,7 @@ public class EventScheduler : MonoHelper
                 }
             }
         }
-        else
+        else if (uniqueScoreEvents.Count == 0)
         {
             // I don't want more updates on the score
             EventManager.OnEnemyDefeaten -= OnEnemyDefeaten;
@@ -269,8 +270,8 @@ public class EventScheduler : MonoHelper
             events.Sort(delegate (int x, int y)
             {
                 if (origin == "unique")
-                    return uniqueEvents[x].time < uniqueEvents[y].time ? -1 : 1;
-                return periodicEvents[x].time < periodicEvents[y].time ? -1 : 1;
+                    return uniqueEvents[x].time.CompareTo(uniqueEvents[y].time);
+                return periodicEvents[x].time.CompareTo(periodicEvents[y].time);
             }
             );
         }
@@ -279,8 +280,8 @@ public class EventScheduler : MonoHelper
             events.Sort(delegate (int x, int y)
             {
                 if (origin == "unique")
-                    return uniqueEvents[x].score < uniqueEvents[y].score ? -1 : 1;
-                return periodicEvents[x].score < periodicEvents[y].score ? -1 : 1;
+                    return uniqueEvents[x].score.CompareTo(uniqueEvents[y].score);
+                return periodicEvents[x].score.CompareTo(periodicEvents[y].score);
             }
             );
         }

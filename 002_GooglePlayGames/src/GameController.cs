@@ -65,6 +65,8 @@ public class GameController : MonoHelper
 
     public int[] mySwypes = new int[3];
     string SwypeSpeedWinner = "none";
+    // The score text's own color, which each highlight tween returns to.
+    Color scoreTextColor;
 
     /// <summary>
     /// Lazily finds the scene's GameController the first time it is asked for and caches it;
@@ -113,7 +115,7 @@ public class GameController : MonoHelper
     {
         HOTween.Init(false, false, true);
         HOTween.EnableOverwriteManager(true);
-        Color originalColorTextShine = ScoreText[0].color;
+        Color originalColorTextShine = scoreTextColor = ScoreText[0].color;
         HOTween.To(StaminaBar, .2f, new TweenParms().Prop("color", higthlightColor)
         .Ease(EaseType.EaseInOutElastic).OnComplete(this.gameObject, "barAnimationCompleted"));
         HOTween.To(ScoreText[0], .2f, new TweenParms().Prop("fontSize", 150).Prop("color", Color.red)
@@ -303,6 +305,7 @@ public class GameController : MonoHelper
             mySwypes[2] = 0;
             player.stamina = 100;
             TotalScore = 0;
+            Score = 0;
             ScoreText[0].text = "0";
             playing = true;
             GameOver = false;
@@ -358,6 +361,7 @@ public class GameController : MonoHelper
     private void GameRestart()
     {
         TotalScore = 0;
+        Score = 0;
         ScoreText[0].text = "0";
         playing = false;
         GameOver = false;
@@ -375,9 +379,8 @@ public class GameController : MonoHelper
     }
 
     /// <summary>
-    /// Weights fast=2, normal=1, slow=-1, then divides as integers. Example: fast 3, normal 1, slow
-    /// 1 gives (6+1-1)/5 = 1, so "Normal". With integer division, only results of 2 or more count
-    /// as Fast.
+    /// Weights fast=2, normal=1, slow=-1, then averages. Example: fast 3, normal 1, slow 1 gives
+    /// (6+1-1)/5 = 1.2, so "Normal"; above 1.36 counts as Fast, 0.36 or below as Slow.
     /// </summary>
     public void SwipeSiper()
     {
@@ -399,7 +402,7 @@ public class GameController : MonoHelper
 
             totalSummationResult = fast + normal + slow;
 
-            swypeResult = totalSummationResult / totalSwype;
+            swypeResult = (float)totalSummationResult / totalSwype;
 
             if (swypeResult > 1.36f)
             {
@@ -491,7 +494,7 @@ public class GameController : MonoHelper
         ScoreText[0].text = TotalScore.ToString();
         ScoreText[1].text = TotalScore.ToString();
         hitCount++;
-        Color originalColorTextShine = ScoreText[0].color;
+        Color originalColorTextShine = scoreTextColor;
         HOTween.To(StaminaBar, .2f, new TweenParms().Prop("color", higthlightColor)
         .Ease(EaseType.EaseInOutElastic).OnComplete(this.gameObject, "barAnimationCompleted"));
         HOTween.To(ScoreText[0], .2f, new TweenParms().Prop("fontSize", 150).Prop("color", Color.red)

@@ -33,7 +33,7 @@ public class LootManager : MonoHelper {
 
 					// Candidates are checked from the lowest emergency weight up.
 					emergencyConsideration.Sort(delegate (Item a, Item b){
-						return a.emergencyChance<b.emergencyChance?-1:1;
+						return a.emergencyChance.CompareTo(b.emergencyChance);
 					});
 
 
@@ -56,6 +56,8 @@ public class LootManager : MonoHelper {
 
 
 
+		// The normal roll has its own total, without the emergency chances.
+		totalChance = 0;
 		foreach(int x in _itemListIndexs[swypeSpeed]){
 			totalChance += itemList[x].getChance(swypeSpeed).chance;
 		}
@@ -97,7 +99,7 @@ public class LootManager : MonoHelper {
 			//sorting the items Indexes 
 			foreach(SwypeSpeed swypeSpeed in System.Enum.GetValues(typeof(SwypeSpeed)))
 			_itemListIndexs[swypeSpeed].Sort(delegate(int x, int y) {
-				return((itemList[x].getChance(swypeSpeed).chance< itemList[y].getChance(swypeSpeed).chance)?-1:1);
+				return itemList[x].getChance(swypeSpeed).chance.CompareTo(itemList[y].getChance(swypeSpeed).chance);
 
 			});
 		}

@@ -168,7 +168,7 @@ public class PlayerController : MonoHelper {
 		// commands Am to touch screen
 		if (Input.touchCount > 0 ) {
 			TouchDelta = Input.GetTouch (0).deltaPosition;
-			if(Input.GetTouch(0).phase == TouchPhase.Began && CanSwype){
+			if(Input.GetTouch(0).phase == TouchPhase.Moved && CanSwype){
 				// Touches whose delta has a squared length of 1 or less are ignored.
 				if(TouchDelta.sqrMagnitude > 1)
 				{

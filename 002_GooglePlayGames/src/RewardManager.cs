@@ -50,6 +50,11 @@ public class RewardManager : MonoBehaviour
         {
             FindObjectOfType<OpenChest>().SendMessage("UpdateStartChes");
         }
+        // Offline, or the request failed: there is no date to read, so the no-internet label shows
+        // and the reward's status stays as it was.
+        bool answered = request.responseHeaders.ContainsKey("date");
+        NoInternetLabel.SetActive(!answered);
+        if (!answered) yield break;
         string todaysDates = request.responseHeaders["date"];
         FirstDate = PlayerPrefs.GetInt("FirstDate", 0);
         if (FirstDate == 0)
@@ -131,6 +136,7 @@ public class RewardManager : MonoBehaviour
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://www.microsoft.com");
             WebResponse response = request.GetResponse();
             string todaysDates =  response.Headers["date"];
+            response.Close();
 
 
             dateTime = DateTime.ParseExact(todaysDates,

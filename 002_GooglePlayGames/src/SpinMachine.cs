@@ -40,11 +40,11 @@ public class SpinMachine : MonoBehaviour {
 	public Sprite[] RewardSprites = new Sprite[4];
 
 	void Start(){
+		RecalculatePrices();
 		if(Bank.bank.coins < CurrentPrice)
 		{
 			SpinButton.interactable = false;
 		}
-		RecalculatePrices();
 
 		UpdateRewardList();
 

@@ -1,6 +1,7 @@
 // Stand-in for the Heyzap ad SDK (not its code): a plain stand-in, no ad is shown. Fetch makes an
 // ad available, Show uses it up and tells the listener "show"; a shown rewarded ad then tells its
-// listener "incentivized_result_complete".
+// listener "incentivized_result_complete", or "incentivized_result_incomplete" when a test's own
+// call has the player skip it (HZIncentivizedAd.NextSkipped).
 using UnityEngine;
 
 namespace Heyzap
@@ -35,6 +36,8 @@ namespace Heyzap
         public delegate void AdDisplayListener(string adState, string adTag);
         static bool available;
         static AdDisplayListener listener;
+        /// <summary>Set by a test: the player skips the next video shown.</summary>
+        public static bool NextSkipped;
 
         public static void Fetch() => available = true;
         public static bool IsAvailable() => available;
@@ -46,7 +49,8 @@ namespace Heyzap
             available = false;
             Debug.Log("[Heyzap] rewarded video shown");
             listener?.Invoke("show", "default");
-            listener?.Invoke("incentivized_result_complete", "default");
+            listener?.Invoke(NextSkipped ? "incentivized_result_incomplete" : "incentivized_result_complete", "default");
+            NextSkipped = false;
         }
     }
 
