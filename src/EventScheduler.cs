@@ -233,7 +233,7 @@ public class EventScheduler : MonoHelper
 
         Dictionary<string, List<int>> separatedEvents = new Dictionary<string, List<int>>();
         // find all event instance by type 'time', convert the result to a list
-        List<ScheduledEvent> timedEvents = Array.FindAll(events, x => x.type == EventType.Time).OfType<ScheduledEvent>().ToList();
+        List<ScheduledEvent> timedEvents = Array.FindAll(events, x => x.type == EventType.Time).ToList();
         // For the timed events, we need to go over the found list, search it's index, and add this to a new list, to avoid confusion with the original list
         List<int> tempTimedEvents = new List<int>();
         // 'time' sample: events[2]
@@ -244,7 +244,7 @@ public class EventScheduler : MonoHelper
             tempTimedEvents.Add(index);
         }
         // find all event instance by type 'score', convert the result to a list
-        List<ScheduledEvent> scoreEvents = Array.FindAll(events, x => x.type == EventType.Score).OfType<ScheduledEvent>().ToList();
+        List<ScheduledEvent> scoreEvents = Array.FindAll(events, x => x.type == EventType.Score).ToList();
         // For the score events, we need to go over the found list, search it's index, and add this to a new list, to avoid confusion with the original list
         List<int> tempScoreEvents = new List<int>();
         // 'score' sample: events[1]

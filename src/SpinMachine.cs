@@ -88,7 +88,7 @@ public class SpinMachine : MonoBehaviour {
 		TotalItemsCount =3 * (SkinParent.childCount-2);
 		OwnItemsCoun = Mytotalcoins;
 
-		float owned =(float)OwnItemsCoun / (float)TotalItemsCount;
+		float owned =OwnItemsCoun / TotalItemsCount;
 
 		float MyTotalMinimumPrice = OwnItemsCoun * MinimunPrice;
 
