@@ -115,11 +115,11 @@ public class GameController : MonoHelper
     {
         HOTween.Init(false, false, true);
         HOTween.EnableOverwriteManager(true);
-        Color originalColorTextShine = scoreTextColor = ScoreText[0].color;
+        scoreTextColor = ScoreText[0].color;
         HOTween.To(StaminaBar, .2f, new TweenParms().Prop("color", higthlightColor)
         .Ease(EaseType.EaseInOutElastic).OnComplete(this.gameObject, "barAnimationCompleted"));
         HOTween.To(ScoreText[0], .2f, new TweenParms().Prop("fontSize", 150).Prop("color", Color.red)
-        .Ease(EaseType.EaseInOutElastic).OnComplete(this.gameObject, "endScaleAnimation", originalColorTextShine));
+        .Ease(EaseType.EaseInOutElastic).OnComplete(this.gameObject, "endScaleAnimation", scoreTextColor));
         HOTween.To(ScoreText[0].gameObject.transform, .2f, new TweenParms().Prop("rotation", new Vector3(0f, 0f, -20f)).Ease(EaseType.EaseInOutBounce));
     }
 
@@ -494,11 +494,10 @@ public class GameController : MonoHelper
         ScoreText[0].text = TotalScore.ToString();
         ScoreText[1].text = TotalScore.ToString();
         hitCount++;
-        Color originalColorTextShine = scoreTextColor;
         HOTween.To(StaminaBar, .2f, new TweenParms().Prop("color", higthlightColor)
         .Ease(EaseType.EaseInOutElastic).OnComplete(this.gameObject, "barAnimationCompleted"));
         HOTween.To(ScoreText[0], .2f, new TweenParms().Prop("fontSize", 150).Prop("color", Color.red)
-        .Ease(EaseType.EaseInOutElastic).OnComplete(this.gameObject, "endScaleAnimation", originalColorTextShine));
+        .Ease(EaseType.EaseInOutElastic).OnComplete(this.gameObject, "endScaleAnimation", scoreTextColor));
         HOTween.To(ScoreText[0].gameObject.transform, .2f, new TweenParms().Prop("rotation", new Vector3(0f, 0f, -20f)).Ease(EaseType.EaseInOutBounce));
         if (TotalScore > scoreManager.BestScore)
         {

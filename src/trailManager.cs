@@ -66,10 +66,8 @@ public partial class trailManager : MonoBehaviour
     public virtual void Grab() => grabbed = GameObject.Find("TrailP").transform;
 
     public virtual void OldDrag() {
-        var ray = new Ray();
-
         sparks.gameObject.active = true;
-        ray = Camera.main.ScreenPointToRay(Input.mousePosition); // Get the ray from the mouse (or w/e)
+        var ray = Camera.main.ScreenPointToRay(Input.mousePosition); // Get the ray from the mouse (or w/e)
 
         // Places the object on the pointer ray, grabDistance units from the camera origin; with
         // the default 10 it sits 10 world units out along the ray.
