@@ -97,7 +97,7 @@ public class GameController : MonoHelper
     /// </summary>
     public void GetSwypeWinner()
     {
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < (int)Swypes.numEntries; i++)
         {
             if (mySwypes[i] > maxValue)
             {
