@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using Analytics = UnityEngine.Analytics.Analytics;
 
-/// <summary>One test for each job of ../shared/JOBS.md, from the action that starts it to what the player sees.</summary>
+/// <summary>One test for each job the game does for the player, from the action that starts it to what the player sees.</summary>
 public class JobTests : GameTest
 {
     [Fact]
