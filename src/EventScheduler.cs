@@ -313,10 +313,10 @@ public class EventScheduler : MonoHelper
         return bigRes;
     }
     /// <summary>We prepare the unique events to be called when time or score?</summary>
-    /// <param name="bevents">Events to be sorted and setup</param>
-    public void PrepareUniqueEvents(ScheduledEvent[] bevents)
+    /// <param name="events">Events to be sorted and setup</param>
+    public void PrepareUniqueEvents(ScheduledEvent[] events)
     {
-        Dictionary<string, List<int>> res = PrepareEvents(bevents, "unique");
+        Dictionary<string, List<int>> res = PrepareEvents(events, "unique");
         uniqueTimedEvents = res["time"];
         uniqueScoreEvents = res["score"];
         if (uniqueTimedEvents.Count > 0)
@@ -329,10 +329,10 @@ public class EventScheduler : MonoHelper
         }
     }
     /// <summary>We prepare the periodic events to be called when time or score?</summary>
-    /// <param name="bevents">Events to be sorted and setup</param>
-    public void PreparePeriodicEvents(ScheduledEvent[] bevents)
+    /// <param name="events">Events to be sorted and setup</param>
+    public void PreparePeriodicEvents(ScheduledEvent[] events)
     {
-        Dictionary<string, List<int>> res = PrepareEvents(bevents, "periodic");
+        Dictionary<string, List<int>> res = PrepareEvents(events, "periodic");
         periodicTimedEvents = res["time"];
         periodicScoreEvents = res["score"];
         if (periodicTimedEvents.Count > 0)

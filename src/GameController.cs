@@ -382,7 +382,7 @@ public class GameController : MonoHelper
     /// Weights fast=2, normal=1, slow=-1, then averages. Example: fast 3, normal 1, slow 1 gives
     /// (6+1-1)/5 = 1.2, so "Normal"; above 1.36 counts as Fast, 0.36 or below as Slow.
     /// </summary>
-    public void SwipeSiper()
+    public void ComputeSwypeSpeedWinner()
     {
             int fast = mySwypes[0];
             int normal = mySwypes[1];
@@ -438,7 +438,7 @@ public class GameController : MonoHelper
         // run, or "none", is sent.
         if (TotalScore>0)
         {
-            SwipeSiper();
+            ComputeSwypeSpeedWinner();
         }
         if (StaminaDeath == true)
         {
