@@ -64,7 +64,7 @@ public class EnemyManager : MonoHelper
             }
             else
             {
-                type = EnemyType.getRandonType(enemyTypes);
+                type = EnemyType.getRandomType(enemyTypes);
             }
             
         }
@@ -193,29 +193,29 @@ public class EnemyType
     /// Weighted pick: with chances 1, 3 and 6 the total is 10, and a roll of 5.2 skips the first
     /// (5.2-1=4.2) and the second (4.2-3=1.2), then returns the third.
     /// </summary>
-    public static EnemyType getRandonType(EnemyType[] emenies)
+    public static EnemyType getRandomType(EnemyType[] enemies)
     {
         float total = 0;
-        foreach (EnemyType etype in emenies)
+        foreach (EnemyType etype in enemies)
         {
             total += etype.chance;
         }
 
         float randomPoint = Random.value * total;
 
-        for (int i = 0; i < emenies.Length; i++)
+        for (int i = 0; i < enemies.Length; i++)
         {
-            if (randomPoint < emenies[i].chance)
+            if (randomPoint < enemies[i].chance)
             {
-                return emenies[i];
+                return enemies[i];
             }
             else
             {
-                randomPoint -= emenies[i].chance;
+                randomPoint -= enemies[i].chance;
             }
         }
         // Reached only when rounding leaves randomPoint at or above the last chance, or when every
         // chance is 0.
-        return emenies[emenies.Length - 1];
+        return enemies[enemies.Length - 1];
     }
 }

@@ -17,7 +17,7 @@ public class GPGDemo : MonoBehaviour
         });
     }
 
-    public void OnAddScoreToLeaderBorad(int score)
+    public void OnAddScoreToLeaderBoard(int score)
     {
         if (Social.localUser.authenticated)
         {

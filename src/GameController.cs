@@ -479,7 +479,7 @@ public class GameController : MonoHelper
             NewScoreLabel.SetActive(true);
 
         }
-        GPGManager.OnAddScoreToLeaderBorad(Score);
+        GPGManager.OnAddScoreToLeaderBoard(Score);
     }
 
     /// <summary>

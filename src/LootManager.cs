@@ -82,7 +82,7 @@ public class LootManager : MonoHelper {
 	/// Builds, for each swipe speed, the item indexes sorted by ascending chance at that speed.
 	/// GetItem walks them in this order.
 	/// </summary>
-	void SettUp(){
+	void SetUp(){
 		_itemListIndexs = new Dictionary<SwypeSpeed, List<int>>();
 		if(itemList.Length>0){
 			// obttaining important Items indexes
@@ -106,7 +106,7 @@ public class LootManager : MonoHelper {
 
 	}
 	void Awake(){
-		SettUp();
+		SetUp();
 	}
 
 	public void GetKeypart()

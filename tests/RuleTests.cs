@@ -34,7 +34,7 @@ public class RuleTests : GameTest
     {
         Random.InitState(3);
         var types = new[] { new EnemyType(Color.white, 1f), new EnemyType(Color.white, 3f), new EnemyType(Color.white, 6f) };
-        List<EnemyType> picks = Enumerable.Range(0, 3000).Select(_ => EnemyType.getRandonType(types)).ToList();
+        List<EnemyType> picks = Enumerable.Range(0, 3000).Select(_ => EnemyType.getRandomType(types)).ToList();
         Assert.InRange(picks.Count(t => t == types[0]), 230, 370);
         Assert.InRange(picks.Count(t => t == types[1]), 800, 1000);
         Assert.InRange(picks.Count(t => t == types[2]), 1700, 1900);
